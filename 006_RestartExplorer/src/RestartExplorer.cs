@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.Collections;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.Threading;
+
+namespace RestartExplorer
+{
+  /// <summary>
+  /// RunInstaller(true) lets the setup runtime find and run this class.
+  /// </summary>
+  [RunInstaller(true)]
+  public class RestartExplorer : Installer
+  {
+    static bool IsExplorerRunning() {
+
+      // Matches any process whose lowercased name begins with "explore", not only explorer.exe.
+      foreach (Process proc in Process.GetProcesses())
+        if (proc.ProcessName.ToLower().StartsWith("explore"))
+          return true;
+      return false;
+    }
+
+    static void VerifyExplorerRunning()
+    {
+      DateTime startTime = DateTime.Now;
+      while (!IsExplorerRunning())
+      {
+          Thread.Sleep(200);
+          DateTime currentTime = DateTime.Now;
+          TimeSpan ts = currentTime - startTime;
+          // Once five seconds have passed, every 200 ms pass starts another explorer.exe until one
+          // is seen running.
+          if (ts.TotalMilliseconds > 5000)
+              Process.Start("explorer.exe");
+      }
+    }
+
+    static void KillExplorerProcesses() {
+      foreach (Process proc in Process.GetProcesses())
+      {
+        if (proc.ProcessName.ToLower().StartsWith("explore"))
+          proc.Kill();
+      }
+    }
+
+    static void Main() {
+
+      try
+      {
+        // Debug mode lets Kill reach shell processes of other sessions or higher rights.
+        Process.EnterDebugMode();
+
+        KillExplorerProcesses();
+        
+        // Explorer might take as little as 1 to many seconds to relaunch. Try 3 seconds pause.
+        Thread.Sleep(3000);
+        
+        // See if Explorer is running and if it's not then launch it
+        VerifyExplorerRunning();
+        
+        Process.LeaveDebugMode();
+      }
+      catch (Exception)
+      {
+      }
+    }
+    public override void Commit(IDictionary savedState)
+    {
+      base.Commit(savedState);
+
+      // Runs after the base commit, so the shell restarts only once setup is committed.
+      Main();
+    }
+
+    public override void Install(IDictionary stateSaver)
+    {
+      base.Install(stateSaver);
+     }
+
+    public override void Uninstall(IDictionary savedState)
+    {
+      base.Uninstall(savedState);
+
+      Main();
+    }
+  }
+}
