@@ -11,7 +11,7 @@ public class ProgramTests
     {
         StandIns.Run("Uninstall.exe", "/u={A\"1}", "/U=B", "/u", "/u=C");
         string[] started = StandIns.Started(2);
-        StandIns.Kill("msiexec.exe");
+        StandIns.Kill("msiexec");
         Assert.Equal(new[] { "msiexec.exe /x B", "msiexec.exe /x {A1}" }, started.OrderBy(line => line, StringComparer.Ordinal));
     }
 
@@ -34,7 +34,7 @@ public class ProgramTests
         StandIns.Started(1);
         StandIns.Run(program[0], program.Skip(1).ToArray());
         string[] started = StandIns.Started(1);
-        StandIns.Kill("explorer.exe");
+        StandIns.Kill("explorer");
         Assert.True(explorer.HasExited);
         Assert.Equal("explorer.exe", started[0]);
     }
