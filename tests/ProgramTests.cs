@@ -31,10 +31,15 @@ public class ProgramTests
     public void RestartExplorerEndsExplorerAndStartsItAgain(params string[] program)
     {
         Process explorer = Process.Start(Path.Combine(StandIns.Bin, "explorer"));
-        StandIns.Started(1);
+        string other = Path.Combine(StandIns.TempDir(), "explorer-helper");
+        File.Copy(Path.Combine(StandIns.Bin, "explorer"), other);
+        Process unrelated = Process.Start(other);
+        StandIns.Started(2);
         StandIns.Run(program[0], program.Skip(1).ToArray());
         string[] started = StandIns.Started(1);
         StandIns.Kill("explorer");
+        Assert.False(unrelated.HasExited);
+        unrelated.Kill();
         Assert.True(explorer.HasExited);
         Assert.Equal("explorer.exe", started[0]);
     }

@@ -43,9 +43,10 @@ namespace RootFolderContextMenu
 
         protected override bool OnInitializeEx(IOleDataObject dataObject)
         {
+            IntPtr[] pIDLs = new IntPtr[0];
             try
             {
-                IntPtr[] pIDLs = Utils.GetPIDLListFromDataObject(dataObject);
+                pIDLs = Utils.GetPIDLListFromDataObject(dataObject);
 
                 // Only the first selected item is used; with nothing selected the menu is not
                 // offered.
@@ -53,9 +54,6 @@ namespace RootFolderContextMenu
                 {
                     rootFolder = new RedDrive.RootFolderItem();
                     rootFolder.Initialize(pIDLs[0]);
-
-                    // Shell still owns pidl even though we've called Initialize so we need to free it here
-                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pIDLs[0]);
 
                     return true;
                 }
@@ -66,6 +64,12 @@ namespace RootFolderContextMenu
                 // Any failure while reading the selection hides the menu instead of letting the
                 // exception reach the shell.
                 return false;
+            }
+            finally
+            {
+                // Initialize keeps its own copy, so every item list is freed here, used or not
+                foreach (IntPtr pIDL in pIDLs)
+                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pIDL);
             }
         }
          

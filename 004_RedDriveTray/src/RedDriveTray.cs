@@ -59,6 +59,7 @@ namespace RedDriveTray
                 // The path is quoted so that a path containing spaces is read as one command when
                 // Windows runs the Run entry at logon.
                 key.SetValue(REGISTRY_KEY, '"' + appPath + '"');
+                key.Close();
                 Process.Start(appPath);
              }
             else // Otherwise just cleanup
@@ -82,7 +83,8 @@ namespace RedDriveTray
             {
                 // Any failure in this block is ignored, so uninstall never fails here.
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(REGISTRY_PATH, true);
-                key.DeleteValue(REGISTRY_KEY);
+                key.DeleteValue(REGISTRY_KEY, false);
+                key.Close();
                 KillProcesses();
             }
             catch  {}

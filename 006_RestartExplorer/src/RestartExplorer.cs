@@ -15,9 +15,9 @@ namespace RestartExplorer
   {
     static bool IsExplorerRunning() {
 
-      // Matches any process whose lowercased name begins with "explore", not only explorer.exe.
+      // Only explorer of this session counts, as only that one is restarted.
       foreach (Process proc in Process.GetProcesses())
-        if (proc.ProcessName.ToLower().StartsWith("explore"))
+        if (IsOwnExplorer(proc))
           return true;
       return false;
     }
@@ -37,10 +37,14 @@ namespace RestartExplorer
       }
     }
 
+    static bool IsOwnExplorer(Process proc) {
+      return proc.ProcessName.ToLower() == "explorer" && proc.SessionId == Process.GetCurrentProcess().SessionId;
+    }
+
     static void KillExplorerProcesses() {
       foreach (Process proc in Process.GetProcesses())
       {
-        if (proc.ProcessName.ToLower().StartsWith("explore"))
+        if (IsOwnExplorer(proc))
           proc.Kill();
       }
     }
@@ -49,7 +53,7 @@ namespace RestartExplorer
 
       try
       {
-        // Debug mode lets Kill reach shell processes of other sessions or higher rights.
+        // Debug mode lets Kill reach shell processes of higher rights.
         Process.EnterDebugMode();
 
         KillExplorerProcesses();
@@ -64,6 +68,9 @@ namespace RestartExplorer
       }
       catch (Exception)
       {
+        // Whatever failed, the shell is brought back before setup hears of the failure.
+        VerifyExplorerRunning();
+        throw;
       }
     }
     public override void Commit(IDictionary savedState)
