@@ -11,13 +11,12 @@ using Veltario.Ftp.GUI;
 namespace RootFolderContextMenu
 {
     [Guid("1301926A-08F2-43E8-A0BA-C73CAF4A4C82")]
-	[TargetExtension(RegistryHive.ClassesRoot, @"CLSID\{6EC97137-BE18-44b9-BB5B-92240A8D3481}")]
+	[TargetExtension(RegistryHive.ClassesRoot, RootFolderContextMenu.RED_DRIVE_GUID)]
 	[ComVisible(true)]
 	public class RootFolderContextMenu : ContextMenuExtension
 	{
 		/// <summary>
-		/// This must stay equal to the path in TargetExtension above, since both name the same
-		/// folder class.
+		/// The registry path of the drive's folder class, to which the menu is added.
 		/// </summary>
 		internal const string RED_DRIVE_GUID = @"CLSID\{6EC97137-BE18-44b9-BB5B-92240A8D3481}";
       
@@ -69,7 +68,7 @@ namespace RootFolderContextMenu
             {
                 // Initialize keeps its own copy, so every item list is freed here, used or not
                 foreach (IntPtr pIDL in pIDLs)
-                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pIDL);
+                    Marshal.FreeCoTaskMem(pIDL);
             }
         }
          
