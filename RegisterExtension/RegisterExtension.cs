@@ -93,8 +93,7 @@ namespace RegisterExtension
 			private static Assembly MyResolveEventHandler(object sender, ResolveEventArgs e)
 			{
 				Assembly assembly = null;
-				string fullName = e.Name;
-				string[] aName = fullName.Split(",".ToCharArray());
+				string[] aName = e.Name.Split(",".ToCharArray());
 				string assemblyName = aName[0] + ".dll";
 				// The first folder holding a loadable file wins, so the order built by
 				// InitCodeBases sets precedence: the files' own folders, then the two install
@@ -152,16 +151,16 @@ namespace RegisterExtension
 						codeBases.Add(dir);
 				}
 
-				string item2 = GetEZNSEInstallDir();
-				if(null != item2 && false == codeBases.Contains(item2))
+				string installDir = GetEZNSEInstallDir();
+				if(null != installDir && false == codeBases.Contains(installDir))
 				{
-					codeBases.Add(item2);
+					codeBases.Add(installDir);
 				}
 
-				item2 = GetEZSEInstallDir();
-				if(null != item2 && false == codeBases.Contains(item2))
+				installDir = GetEZSEInstallDir();
+				if(null != installDir && false == codeBases.Contains(installDir))
 				{
-					codeBases.Add(item2);
+					codeBases.Add(installDir);
 				}
 
 			}
@@ -195,8 +194,7 @@ namespace RegisterExtension
 						// A bare file name is resolved against the target directory.
 						if(null == dir || dir == string.Empty)
 						{
-							dir = System.IO.Path.Combine(directory, item);
-							files.Add(dir);
+							files.Add(System.IO.Path.Combine(directory, item));
 						}						
 						else
 							files.Add(item);
