@@ -28,11 +28,9 @@ namespace RestartExplorer
       while (!IsExplorerRunning())
       {
           Thread.Sleep(200);
-          DateTime currentTime = DateTime.Now;
-          TimeSpan ts = currentTime - startTime;
           // Once five seconds have passed, every 200 ms pass starts another explorer.exe until one
           // is seen running.
-          if (ts.TotalMilliseconds > 5000)
+          if ((DateTime.Now - startTime).TotalMilliseconds > 5000)
               Process.Start("explorer.exe");
       }
     }
